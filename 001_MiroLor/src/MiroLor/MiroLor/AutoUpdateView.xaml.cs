@@ -1,0 +1,15 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MiroLor
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AutoUpdateView : ContentPage
+    {
+        public AutoUpdateView()
+        {
+            InitializeComponent();
+        }
+    }
+}
