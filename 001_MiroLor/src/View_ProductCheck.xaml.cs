@@ -1,7 +1,5 @@
 using MiroLor.CustomCS;
 using MySqlConnector;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using System;
 using System.Reflection;
 using Xamarin.CommunityToolkit.Extensions;

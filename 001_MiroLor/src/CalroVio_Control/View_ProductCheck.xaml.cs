@@ -5,6 +5,24 @@ namespace MiroLor
     //페이지 클래스
     public partial class View_ProductCheck : ContentPage
     {
+        private Image I_UserImg;
+        private Label L_Id, L_Logout, L_OrderPalletno, L_PalletNo, L_Count, L_In_Q, L_Check_Q, L_Status;
+        private Button B_BarcodeScan, B_Check, B_Barcode, B_Prodname, B_In_Q, B_Check_Q, B_Main_Q, B_Carton, B_Check_St, B_Check_Add, B_Check_End;
+        private Entry E_InputBarcode;
+        private ListView LV_Inproduct_Data;
+
+        //리스트뷰 행 템플릿 로더
+        private sealed class ItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal View_ProductCheck root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.InProduct_Template().CreateContent();
+            }
+        }
+
         //화면 레이아웃 구성
         private void InitializeComponent()
         {

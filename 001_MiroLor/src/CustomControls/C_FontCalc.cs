@@ -4,7 +4,7 @@ namespace MiroLor
 {
     public class C_FontCalc
     {
-        public static void set_calcFont(Button l_but, Label l_label)
+        public static void set_calcFont(Button l_but, Label l_label = null)
         {
             double _widthRequest; double _heightRequest;
 

@@ -1,6 +1,4 @@
 using MySqlConnector;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

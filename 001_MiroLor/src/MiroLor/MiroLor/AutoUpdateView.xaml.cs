@@ -10,6 +10,7 @@ namespace MiroLor
         public AutoUpdateView()
         {
             InitializeComponent();
+            Launcher.OpenAsync(Common_Datas.INI_OTAURL);
         }
     }
 }

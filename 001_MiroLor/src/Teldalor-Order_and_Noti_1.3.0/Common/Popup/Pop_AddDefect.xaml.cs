@@ -8,7 +8,6 @@ using MiroLor.ModelCS;
 using MySqlConnector;
 using Xamarin.Forms.Xaml;
 using System.Data.Common;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace MiroLor
 {
