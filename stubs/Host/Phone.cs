@@ -23,6 +23,7 @@ namespace MiroLor.Host
         public readonly UiThread Ui = new UiThread();
         public readonly List<string> Opened = new List<string>();
         readonly List<string> notes = new List<string>();
+        int errorsShown;
 
         public Phone(string connection)
         {
@@ -43,24 +44,32 @@ namespace MiroLor.Host
             var first = argument.Split(' ', 2);
             switch (parts[0])
             {
-                case "type": Run(() => { var entry = Find<InputView>(first[0]); entry.Focus(); entry.Text = first.Length > 1 ? new string(first[1].Take(entry.MaxLength).ToArray()) : ""; }); break;
-                case "done": Run(() => Find<InputView>(argument).SendCompleted()); break;
-                case "click": Run(() => Find<Button>(argument).SendClicked()); break;
-                case "tap": Run(() => { var view = Find<View>(argument); foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view); }); break;
-                case "select": Run(() => { var list = Find<ListView>(first[0]); list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(int.Parse(first[1])); }); break;
-                case "refresh": Run(() => Find<ListView>(argument).BeginRefresh()); break;
-                case "check": Run(() => Find<RadioButton>(argument).IsChecked = true); break;
-                case "answer": Run(() => Application.Current.Alerts.First().Answer(argument == "yes" || argument == "ok")); break;
-                case "back": Run(Back); break;
-                case "camera": Run(() => Camera(argument)); break;
+                case "type":
+                    var input = Find<InputView>(first[0]);
+                    Ui.Run(() => { input.Focus(); input.Text = first.Length > 1 ? new string(first[1].Take(input.MaxLength).ToArray()) : ""; });
+                    break;
+                case "done": var done = Find<InputView>(argument); Ui.Run(done.SendCompleted); break;
+                case "click": var button = Find<Button>(argument); Ui.Run(button.SendClicked); break;
+                case "tap":
+                    var view = Find<View>(argument);
+                    Ui.Run(() => { foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view); });
+                    break;
+                case "select":
+                    var list = Find<ListView>(first[0]);
+                    var item = list.ItemsSource.Cast<object>().ElementAt(int.Parse(first[1]));
+                    Ui.Run(() => list.SelectedItem = item);
+                    break;
+                case "refresh": var refreshed = Find<ListView>(argument); Ui.Run(refreshed.BeginRefresh); break;
+                case "check": var radio = Find<RadioButton>(argument); Ui.Run(() => radio.IsChecked = true); break;
+                case "answer": var alert = Application.Current.Alerts.First(); Ui.Run(() => alert.Answer(argument == "yes" || argument == "ok")); break;
+                case "back": Ui.Run(Back); break;
+                case "camera": var scanner = Walk(Top()).OfType<ZXingScannerView>().First(); Ui.Run(() => Camera(scanner, argument)); break;
                 case "wait": Ui.Run(null, double.Parse(argument, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": break;
                 default: throw new ArgumentException("알 수 없는 명령: " + parts[0]);
             }
             return Screen();
         }
-
-        void Run(Action action) => Ui.Run(action);
 
         // The hardware back key, as Xamarin.Forms' Android activity hands it on.
         void Back()
@@ -72,7 +81,7 @@ namespace MiroLor.Host
         }
 
         // A camera frame from a binary PGM (P5) picture, handed to the scanner that is shown.
-        void Camera(string file)
+        void Camera(ZXingScannerView scanner, string file)
         {
             var bytes = File.ReadAllBytes(file);
             var header = new List<string>();
@@ -85,7 +94,6 @@ namespace MiroLor.Host
                 while (header.Count < 4 && char.IsWhiteSpace((char)bytes[at])) at++;
             }
             int width = int.Parse(header[1]), height = int.Parse(header[2]);
-            var scanner = Walk(Top()).OfType<ZXingScannerView>().First();
             if (!scanner.SendFrame(bytes.Skip(at + 1).Take(width * height).ToArray(), width, height)) notes.Add("(바코드를 읽지 못했습니다)");
         }
 
@@ -175,7 +183,8 @@ namespace MiroLor.Host
             foreach (var toast in app.Popups.OfType<Pop_ToastString>()) screen.AppendLine("** 알림: " + Walk(toast).OfType<Label>().First().Text);
             foreach (var alert in app.Alerts) screen.AppendLine($"?? {alert.Title}: {alert.Message} [{alert.Accept ?? ""}/{alert.Cancel}]");
             foreach (var uri in Opened) screen.AppendLine("=> 열린 주소: " + uri);
-            foreach (var error in Ui.Errors) screen.AppendLine("!! 앱 오류: " + error.GetType().Name + ": " + error.Message);
+            foreach (var error in Ui.Errors.Skip(errorsShown)) screen.AppendLine("!! 앱 오류: " + error.GetType().Name + ": " + error.Message);
+            errorsShown = Ui.Errors.Count;
             foreach (var note in notes) screen.AppendLine(note);
             notes.Clear();
             return screen.ToString();
