@@ -71,10 +71,11 @@ namespace MiroLor.Host
             return Screen();
         }
 
-        // The hardware back key, as Xamarin.Forms' Android activity hands it on.
+        // The hardware back key, as Android hands it on: a popup that light dismiss allows closes, then the pages.
         void Back()
         {
             var app = Application.Current;
+            if (Popups.LastOrDefault() is Popup<object> popup) { if (popup.IsLightDismissEnabled) popup.LightDismiss(); return; }
             var modal = app.ModalStack.LastOrDefault();
             if (modal != null) { if (!modal.SendBackButtonPressed()) app.Navigation.PopModalAsync(); }
             else if (!app.MainPage.SendBackButtonPressed()) notes.Add("(뒤로: 앱이 닫힙니다)");

@@ -23,6 +23,8 @@ namespace Xamarin.CommunityToolkit.UI.Views
             Application.Current.Popups.Add(this);
         }
 
+        public void LightDismiss() => Dismiss(default);
+
         public void Dismiss(T result)
         {
             Result.TrySetResult(result);

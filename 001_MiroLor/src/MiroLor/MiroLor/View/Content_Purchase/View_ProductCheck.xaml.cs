@@ -337,6 +337,7 @@ namespace MiroLor
 
         void B_Check_Clicked(object sender, EventArgs e)
         {
+            User_Constants.GetBarcode = E_InputBarcode.Text;
             B_Check_Gb(); // 검수
         }
 
