@@ -46,6 +46,18 @@ namespace MiroLor.Tests
             return Do("select In_ListView 0", "select LV_Inpallet_Data " + row);
         }
 
+        // A camera frame (binary PGM) showing the barcode.
+        protected static string Frame(string barcode)
+        {
+            var matrix = new ZXing.MultiFormatWriter().encode(barcode, ZXing.BarcodeFormat.CODE_128, 400, 120);
+            var pixels = new byte[matrix.Width * matrix.Height];
+            for (var y = 0; y < matrix.Height; y++)
+                for (var x = 0; x < matrix.Width; x++) pixels[y * matrix.Width + x] = matrix[x, y] ? (byte)0 : (byte)255;
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, System.Text.Encoding.ASCII.GetBytes($"P5\n{matrix.Width} {matrix.Height}\n255\n").Concat(pixels).ToArray());
+            return file;
+        }
+
         protected static void Execute(string sql)
         {
             using (var conn = new MySqlConnection(Database))

@@ -170,5 +170,29 @@ namespace MiroLor.Tests
             OpenPallet();
             Assert.StartsWith("== View_Pallet", Do("back"));
         }
+    
+        [Fact] // J14: the page scanner hands the barcode back to the product check
+        public void ScansABarcodeWithTheCamera()
+        {
+            OpenPallet();
+            var screen = Do("click B_BarcodeScan");
+            Assert.StartsWith("== View_BarCodeCam", screen);
+            Assert.Contains("L_Orderno: PO-2026-0001", screen);
+            screen = Do("camera " + Frame("8801111000028"));
+            Assert.StartsWith("== View_ProductCheck", screen);
+            Assert.Contains("-- 팝업 Pop_SaveProductCheck", screen);
+            Assert.Contains("L_Prodname: 양파링", screen);
+        }
+
+        [Fact] // J14: the popup scanner of the add popup searches the scanned barcode
+        public void ScansABarcodeInTheAddPopup()
+        {
+            OpenPallet();
+            var screen = Do("click B_Check_Add", "click 스캔");
+            Assert.Contains("-- 팝업 Pop_BarcodeScanner", screen);
+            screen = Do("camera " + Frame("8801111000035"));
+            Assert.DoesNotContain("Pop_BarcodeScanner", screen);
+            Assert.Contains("#0 8801111000035 | P-0003 | 감자칩 | SH03", screen);
+        }
     }
 }
