@@ -157,11 +157,17 @@ namespace MiroLor.Host
                 case Image i: return "(그림 " + i.Source + ")";
                 case RadioButton r: return (r.IsChecked ? "(x) " : "( ) ") + r.Content;
                 case ZXingScannerView s: return "(카메라" + (s.IsScanning ? " 스캔중)" : ")");
-                case ListView list: return "목록" + (list.IsRefreshing ? " (새로고침중)" : "") + string.Concat(list.Cells.Select((c, i) =>
-                    "\n    #" + i + " " + string.Join(" | ", Walk(((ViewCell)c).View).OfType<Label>().Select(l => l.Text))
-                    + (Walk(((ViewCell)c).View).OfType<Label>().First().TextColor is var color && !color.Equals(Color.Default) ? " {" + color + "}" : "")));
+                case ListView list: return "목록" + (list.IsRefreshing ? " (새로고침중)" : "") + string.Concat(list.Cells.Select((c, i) => "\n    #" + i + " " + Row((ViewCell)c)));
                 default: return null;
             }
+        }
+
+        // A list row: its labels' texts, and the first label's colour when the cell sets one.
+        static string Row(ViewCell cell)
+        {
+            var labels = Walk(cell.View).OfType<Label>().ToList();
+            var color = labels.First().TextColor;
+            return string.Join(" | ", labels.Select(l => l.Text)) + (color.Equals(Color.Default) ? "" : " {" + color + "}");
         }
 
         static void Render(StringBuilder screen, VisualElement owner, string title)
