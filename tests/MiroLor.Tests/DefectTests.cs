@@ -17,18 +17,21 @@ namespace MiroLor.Tests
         [Fact] // J15: the three kinds per product with totals, sorting, back to the pallets
         public void ShowsTheDefectsOfAnOrder()
         {
+            Execute("INSERT INTO o_defectlist(orderno, defect_gb, barcode, quantity, user) VALUES " +
+                "('PO-2026-0001', 2, '8801111000011', 12, '홍길동'), ('PO-2026-0001', 0, '8801111000028', 1200, '홍길동')");
             var screen = OpenDefects();
             Assert.StartsWith("== View_Defect", screen);
             Assert.Contains("L_OrderPalletno: PO-2026-0001 - 기타처리", screen);
             Assert.Contains("L_Count: 2", screen);
-            Assert.Contains("L_Defect: 7", screen);
-            Assert.Contains("L_Defect_0: 2", screen);
-            Assert.Contains("L_Defect_2: 4", screen);
-            Assert.Contains("#0 8801111000011 | 새우깡 | 2 | 1 | 0", screen);
+            Assert.Contains("L_Defect: 1219", screen);
+            Assert.Contains("L_Defect_0: 1202", screen);
+            Assert.Contains("L_Defect_2: 16", screen);
+            Assert.Contains("#0 8801111000011 | 새우깡 | 2 | 1 | 12", screen);
+            Assert.Contains("#1 8801111000028 | 양파링 | 1,200 | 0 | 4", screen);
             screen = Do("click B_Defect_2");
             Assert.Contains("B_Defect_2: [식검 ▲]", screen);
-            Assert.Contains("#0 8801111000011", screen);
-            Assert.Contains("#0 8801111000028 | 양파링 | 0 | 0 | 4", Do("click B_Defect_2"));
+            Assert.Contains("#0 8801111000028", screen);
+            Assert.Contains("#0 8801111000011 | 새우깡 | 2 | 1 | 12", Do("click B_Defect_2"));
             Assert.StartsWith("== View_Pallet", Do("back"));
             Assert.StartsWith("== View_Defect", Do("select LV_Inpallet_Data 2"));
         }
@@ -40,7 +43,7 @@ namespace MiroLor.Tests
             var screen = Do("select In_ListView 0", "click B_DefectList");
             Assert.StartsWith("== View_Pallet", screen);
             Assert.Contains("-- 팝업 Pop_AddDefect", screen);
-            screen = Do("type E_SearchStr 양파", "click B_but1", "select SearchList 0", "check 파손", "type E_AddDQ 3", "done E_AddDQ");
+            screen = Do("type E_SearchStr 새우", "click B_but1", "type E_SearchStr 양파", "click B_but1", "select SearchList 0", "check 파손", "type E_AddDQ 3", "done E_AddDQ");
             Assert.Contains("** 알림: 추가 했습니다.", screen);
             Assert.Contains("기타처리 |  | 3 |  | 완료", screen);
             Assert.Equal("1/8801111000028/3/홍길동", Query("SELECT CONCAT(defect_gb, '/', barcode, '/', quantity, '/', user) FROM o_defectlist"));
@@ -100,14 +103,14 @@ namespace MiroLor.Tests
             Assert.Equal("4", Query("SELECT quantity FROM o_defectlist WHERE barcode = '8801111000028'"));
         }
 
-        [Fact] // J17: set to 0 after confirmation
+        [Fact] // J17: set to 0 after confirmation, the kind shown only
         public void SetsADefectToZeroAfterConfirmation()
         {
             OpenDefects();
-            var screen = Do("select LV_Indefect_Data 1", "click B_Zero");
+            var screen = Do("select LV_Indefect_Data 0", "click B_Zero");
             Assert.Contains("L_Query: 검수 수량을 0으로변경 하시겠습니까?", screen);
             screen = Do("click L_YesBut");
-            Assert.Contains("#1 8801111000028 | 양파링 | 0 | 0 | 0", screen);
+            Assert.Contains("#0 8801111000011 | 새우깡 | 0 | 1 | 0", screen);
         }
 
         [Fact] // J14: the page scanner of the defects opens the popup for the scanned barcode

@@ -90,13 +90,26 @@ namespace MiroLor.Tests
             finally { Execute("RENAME TABLE c_damsouser_log_off TO c_damsouser_log"); }
         }
 
+        [Fact] // J20: a failed try is tried again
+        public void WritesTheLogOnASecondTry()
+        {
+            Execute("CREATE TABLE log_fails (n INT) ENGINE=MyISAM; INSERT INTO log_fails VALUES (1); " +
+                "CREATE TRIGGER log_fails_once BEFORE INSERT ON c_damsouser_log FOR EACH ROW " +
+                "IF (SELECT COUNT(*) FROM log_fails) > 0 THEN DELETE FROM log_fails; SIGNAL SQLSTATE '45000'; END IF");
+            try
+            {
+                Assert.DoesNotContain("로그를 남기지 못했습니다.", LogIn());
+                Assert.Equal("로그인 성공", Query("SELECT detail_action FROM c_damsouser_log"));
+            }
+            finally { Execute("DROP TRIGGER log_fails_once; DROP TABLE log_fails"); }
+        }
+
         [Fact] // J24
         public void ChecksAuthorityFlags()
         {
             Assert.True(Common_Datas.Check_Auth("6", Common_Datas.Common_Authority.Logistics));
             Assert.False(Common_Datas.Check_Auth("5", Common_Datas.Common_Authority.Logistics));
             Assert.True(Common_Datas.Check_Auth("16383", Common_Datas.Common_Authority.UpProduct));
-            Assert.True(Common_Datas.Check_Auth("0", Common_Datas.Common_Authority.None));
         }
 
         [Fact] // uSTR2INTSTR

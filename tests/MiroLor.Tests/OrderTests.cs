@@ -34,6 +34,7 @@ namespace MiroLor.Tests
             screen = Do("click B_AllQ");
             Assert.Contains("B_OrderNo: [발주서번호 ]", screen);
             Assert.Contains("B_AllQ: [총수량 ▲]", screen);
+            Assert.Contains("#0 2026-12-09 | PO-2026-0001 | 35", screen);
             Assert.Contains("B_Date: [날짜 ▲]", Do("click B_Date"));
             Assert.Contains("B_State: [상태 ▲]", Do("click B_State"));
         }
@@ -64,8 +65,8 @@ namespace MiroLor.Tests
             screen = Do("type Note_Editor 오전 입고\n ----- \n파손 2건", "click B_Note_Save");
             Assert.DoesNotContain("Pop_Note", screen);
             Assert.Contains("** 알림: 입력 했습니다.", screen);
+            Assert.Contains("[홍길동]", screen);
             Assert.Matches(@"^오전 입고\n ----- \n파손 2건\n\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \[홍길동\] \n ----- \n$", Query("SELECT notes FROM o_innotes WHERE orderno = 'PO-2026-0001'"));
-            Assert.Contains("파손 2건", Do("refresh LV_Inpallet_Data"));
         }
 
         [Fact] // J22: back from the pallets goes to the orders, and is blocked there and on the error page

@@ -26,6 +26,7 @@ namespace MiroLor.Tests
         [Fact] // J9: sorting
         public void SortsTheProducts()
         {
+            Execute("UPDATE o_inlist SET carton = 12 WHERE idx = 1");
             OpenPallet();
             var screen = Do("click B_Prodname");
             Assert.Contains("B_Prodname: [품목명 ▲]", screen);
@@ -36,6 +37,7 @@ namespace MiroLor.Tests
             screen = Do("click B_Carton");
             Assert.Contains("B_Prodname: [품목명 ]", screen);
             Assert.Contains("B_Carton: [카톤 ▲]", screen);
+            Assert.Contains("#0 8801111000028 | 양파링 | 20 | 0 | 20 | 2", screen);
         }
 
         [Fact] // J10, J11: a typed known barcode opens the save popup; box x pieces + singles, history
@@ -77,20 +79,22 @@ namespace MiroLor.Tests
             Assert.Equal("0", Query("SELECT COUNT(*) FROM oni_loglist"));
         }
 
-        [Fact] // J11, J19: set to 0 only after the yes/no popup says yes
+        [Fact] // J11, J19, J22: set to 0 only after the yes/no popup says yes; back on it, after an earlier yes, is a no
         public void SetsTheQuantityToZeroAfterConfirmation()
         {
-            Execute("UPDATE o_inchecklist SET quantity = 10, worker = '홍길동' WHERE idx = 1");
+            Execute("UPDATE o_inchecklist SET quantity = 10, worker = '홍길동' WHERE idx IN (1, 2)");
             OpenPallet();
             var screen = Do("select LV_Inproduct_Data 0", "click B_Zero");
             Assert.Contains("-- 팝업 Pop_DisplayAlert", screen);
             Assert.Contains("L_Query: 검수 수량을 0으로변경 하시겠습니까?", screen);
-            screen = Do("click L_NoBut");
-            Assert.Contains("-- 팝업 Pop_SaveProductCheck", screen);
-            Assert.Equal("10", Query("SELECT quantity FROM o_inchecklist WHERE idx = 1"));
-            screen = Do("click B_Zero", "click L_YesBut");
+            screen = Do("click L_YesBut");
             Assert.DoesNotContain("팝업", screen);
             Assert.Contains("#0 8801111000011 | 새우깡 | 10 | 0 | 10 | 1 {Black}", screen);
+            screen = Do("select LV_Inproduct_Data 1", "click B_Zero", "back");
+            Assert.Contains("-- 팝업 Pop_SaveProductCheck", screen);
+            screen = Do("click B_Zero", "click L_NoBut");
+            Assert.Contains("-- 팝업 Pop_SaveProductCheck", screen);
+            Assert.Equal("10", Query("SELECT quantity FROM o_inchecklist WHERE idx = 2"));
         }
 
         [Fact] // J21: the picture popup, with the "no image" picture when the product has none
@@ -128,7 +132,7 @@ namespace MiroLor.Tests
             OpenPallet();
             var screen = Do("click B_Check_Add");
             Assert.Contains("** 알림: 제품을 검색하세요.", screen);
-            screen = Do("type E_SearchStr 양파", "done E_SearchStr", "select SearchList 0", "type E_AddQ 3", "click 입력");
+            screen = Do("type E_SearchStr 새우", "done E_SearchStr", "type E_SearchStr 양파", "done E_SearchStr", "select SearchList 0", "type E_AddQ 3", "click 입력");
             Assert.Contains("** 알림: 기존 입고검수리스트에 있는 품목입니다.", screen);
             Assert.Equal("8", Query("SELECT quantity FROM o_inchecklist WHERE idx = 2"));
             Assert.Equal("0", Query("SELECT COUNT(*) FROM o_inaddlist"));

@@ -30,10 +30,10 @@ namespace MiroLor.Tests
             finally { Common_Datas.Tconn.ConnectionString = original; }
         }
 
-        [Fact] // J1: a failed version check opens the error page
+        [Fact] // J1, J18: a failed version check (the database down, the network up) opens the error page
         public void FailedVersionCheckShowsTheErrorPage()
         {
-            Execute("DELETE FROM `0_app_init`");
+            Common_Datas.connStr = "Server=127.0.0.1;Port=9;User ID=x;Password=x;Database=x";
             var screen = Phone.Start();
             Assert.StartsWith("== ErrorPage", screen);
             Assert.Contains("버전 확인에 실패 했습니다.", screen);

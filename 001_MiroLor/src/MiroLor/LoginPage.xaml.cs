@@ -65,9 +65,6 @@ namespace MiroLor
             if (Common_Datas.Network_Check().Equals(true))
             {
                 try
-                { conn.Open(); conn.Close(); }
-                catch (Exception ex) { Console.WriteLine("[[[[Check_app_init]]]] " + ex.ToString()); conn.Close(); }
-                finally
                 {
                   
 
@@ -89,6 +86,7 @@ namespace MiroLor
                         conn.Close();
                     
                 }
+                catch (Exception ex) { Console.WriteLine("[[[[Check_app_init]]]] " + ex.ToString()); conn.Close(); }
             }
             return rtn;
         }

@@ -79,6 +79,7 @@ namespace MiroLor
                 MySqlDataReader PCR = PCmd.ExecuteReader();
                 if (PCR.HasRows)
                 {
+                    V_SearchList.Clear();
                     while (PCR.Read())
                     {
                         get_barcode = PCR["barcode"].ToString();

@@ -8,6 +8,7 @@ namespace MiroLor
         public Pop_DisplayAlert(string l_name, string l_query, string l_yes, string l_no)
         {
             InitializeComponent();
+            Ret_Val = false;
 
             L_Name.Text = l_name;
             L_Query.Text = l_query;

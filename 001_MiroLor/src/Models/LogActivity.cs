@@ -38,6 +38,7 @@ namespace MiroLor
                 catch (Exception err)
                 {
                     Console.WriteLine(err.ToString());
+                    conn.Close();
                     continue;
                 }
                 break;

@@ -44,8 +44,6 @@ namespace MiroLor
                     }
                 }
                 conn.Close();
-
-                this.Dismiss(true);
             }
             catch (Exception ex)
             {

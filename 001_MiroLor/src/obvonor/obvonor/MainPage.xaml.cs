@@ -165,17 +165,17 @@ namespace MiroLor
                 if (Input_ERPB_AStd.Contains("▲"))
                 {
                     Input_ERPB_AStd = Input_ERPB_AStd.Replace("▲", "▼");
-                    In_ListView.ItemsSource = V_InList.OrderByDescending(x => x.InAllQ).ToList();
+                    In_ListView.ItemsSource = V_InList.OrderByDescending(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else if (Input_ERPB_AStd.Contains("▼"))
                 {
                     Input_ERPB_AStd = Input_ERPB_AStd.Replace("▼", "▲");
-                    In_ListView.ItemsSource = V_InList.OrderBy(x => x.InAllQ).ToList();
+                    In_ListView.ItemsSource = V_InList.OrderBy(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     Input_ERPB_AStd += " ▲";
-                    In_ListView.ItemsSource = V_InList.OrderBy(x => x.InAllQ).ToList();
+                    In_ListView.ItemsSource = V_InList.OrderBy(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
                 B_AllQ.Text = Input_ERPB_AStd;

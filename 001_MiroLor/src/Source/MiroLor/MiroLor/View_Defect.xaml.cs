@@ -102,10 +102,10 @@ namespace MiroLor
 
                         V_InDefectList.Add(new View_InDefectList(inBarcode, inProdname, inDefect_0, inDefect_1, inDefect_2));
                         inListCount += 1;
-                        inDeSum += (int.Parse(inDefect_0) + int.Parse(inDefect_1) + int.Parse(inDefect_2));
-                        inD0 += int.Parse(inDefect_0);
-                        inD1 += int.Parse(inDefect_1);
-                        inD2 += int.Parse(inDefect_2);
+                        inDeSum += (int.Parse(inDefect_0, System.Globalization.NumberStyles.AllowThousands) + int.Parse(inDefect_1, System.Globalization.NumberStyles.AllowThousands) + int.Parse(inDefect_2, System.Globalization.NumberStyles.AllowThousands));
+                        inD0 += int.Parse(inDefect_0, System.Globalization.NumberStyles.AllowThousands);
+                        inD1 += int.Parse(inDefect_1, System.Globalization.NumberStyles.AllowThousands);
+                        inD2 += int.Parse(inDefect_2, System.Globalization.NumberStyles.AllowThousands);
                     }
                     L_Count.Text = inListCount.ToString();
                     L_Defect.Text = inDeSum.ToString();
@@ -175,17 +175,17 @@ namespace MiroLor
                 if (ClickType.Contains("▲"))
                 {
                     ClickType = ClickType.Replace("▲", "▼");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => x.InDefect_0).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => int.Parse(x.InDefect_0, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else if (ClickType.Contains("▼"))
                 {
                     ClickType = ClickType.Replace("▼", "▲");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_0).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_0, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     ClickType += " ▲";
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_0).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_0, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 B_Defect_0.Text = ClickType;
             }
@@ -194,17 +194,17 @@ namespace MiroLor
                 if (ClickType.Contains("▲"))
                 {
                     ClickType = ClickType.Replace("▲", "▼");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => x.InDefect_1).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => int.Parse(x.InDefect_1, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else if (ClickType.Contains("▼"))
                 {
                     ClickType = ClickType.Replace("▼", "▲");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_1).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_1, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     ClickType += " ▲";
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_1).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_1, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 B_Defect_1.Text = ClickType;
             }
@@ -213,17 +213,17 @@ namespace MiroLor
                 if (ClickType.Contains("▲"))
                 {
                     ClickType = ClickType.Replace("▲", "▼");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => x.InDefect_2).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderByDescending(x => int.Parse(x.InDefect_2, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else if (ClickType.Contains("▼"))
                 {
                     ClickType = ClickType.Replace("▼", "▲");
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_2).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_2, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     ClickType += " ▲";
-                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => x.InDefect_2).ToList();
+                    LV_Indefect_Data.ItemsSource = V_InDefectList.OrderBy(x => int.Parse(x.InDefect_2, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 B_Defect_2.Text = ClickType;
             }

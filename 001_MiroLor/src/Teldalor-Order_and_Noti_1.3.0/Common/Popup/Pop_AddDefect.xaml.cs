@@ -80,6 +80,7 @@ namespace MiroLor
 
                 if (MyReader.HasRows)
                 {
+                    V_SearchList.Clear();
                     while (MyReader.Read())
                     {
                         barcode = MyReader["barcode"].ToString();

@@ -202,18 +202,18 @@ namespace MiroLor
                 if (sortstring.Contains("▲"))
                 {
                     sortstring = sortstring.Replace("▲", "▼");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => x.PInQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => int.Parse(x.PInQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
 
                 }
                 else if (sortstring.Contains("▼"))
                 {
                     sortstring = sortstring.Replace("▼", "▲");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PInQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PInQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     sortstring = sortstring + " ▲";
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PInQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PInQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
                 B_In_Q.Text = sortstring;
@@ -223,18 +223,18 @@ namespace MiroLor
                 if (sortstring.Contains("▲"))
                 {
                     sortstring = sortstring.Replace("▲", "▼");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => x.PCheckQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => int.Parse(x.PCheckQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
 
                 }
                 else if (sortstring.Contains("▼"))
                 {
                     sortstring = sortstring.Replace("▼", "▲");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PCheckQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PCheckQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     sortstring = sortstring + " ▲";
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PCheckQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PCheckQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
                 B_Check_Q.Text = sortstring;
@@ -244,18 +244,18 @@ namespace MiroLor
                 if (sortstring.Contains("▲"))
                 {
                     sortstring = sortstring.Replace("▲", "▼");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => x.PMainQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => int.Parse(x.PMainQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
 
                 }
                 else if (sortstring.Contains("▼"))
                 {
                     sortstring = sortstring.Replace("▼", "▲");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PMainQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PMainQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     sortstring = sortstring + " ▲";
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PMainQ).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PMainQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
                 B_Main_Q.Text = sortstring;
@@ -265,18 +265,18 @@ namespace MiroLor
                 if (sortstring.Contains("▲"))
                 {
                     sortstring = sortstring.Replace("▲", "▼");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => x.PCarton).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderByDescending(x => int.Parse(x.PCarton, System.Globalization.NumberStyles.AllowThousands)).ToList();
 
                 }
                 else if (sortstring.Contains("▼"))
                 {
                     sortstring = sortstring.Replace("▼", "▲");
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PCarton).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PCarton, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
                     sortstring = sortstring + " ▲";
-                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => x.PCarton).ToList();
+                    LV_Inproduct_Data.ItemsSource = V_InProductList.OrderBy(x => int.Parse(x.PCarton, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
                 B_Carton.Text = sortstring;

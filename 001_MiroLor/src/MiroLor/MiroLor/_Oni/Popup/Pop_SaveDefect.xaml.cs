@@ -311,11 +311,12 @@ namespace MiroLor
                 {
                     conn.Open();
 
-                    sql = "UPDATE o_defectlist SET quantity = 0, user = @user WHERE orderno = @orderno AND barcode = @barcode";
+                    sql = "UPDATE o_defectlist SET quantity = 0, user = @user WHERE orderno = @orderno AND barcode = @barcode AND defect_gb = @defect_gb";
                     MySqlCommand cmd = new MySqlCommand(@sql, conn);
                     cmd.Parameters.AddWithValue("@user", User_Constants.Uid);
                     cmd.Parameters.AddWithValue("@orderno", OrderNo);
                     cmd.Parameters.AddWithValue("@barcode", Barcode);
+                    cmd.Parameters.AddWithValue("@defect_gb", Defect_Gb);
 
                     MySqlDataReader dr = cmd.ExecuteReader();
 
