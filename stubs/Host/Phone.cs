@@ -56,8 +56,7 @@ namespace MiroLor.Host
                     break;
                 case "select":
                     var list = Find<ListView>(first[0]);
-                    var item = list.ItemsSource.Cast<object>().ElementAt(int.Parse(first[1]));
-                    Ui.Run(() => list.SelectedItem = item);
+                    Ui.Run(() => list.SelectedItem = list.Cells[int.Parse(first[1])].BindingContext);
                     break;
                 case "refresh": var refreshed = Find<ListView>(argument); Ui.Run(refreshed.BeginRefresh); break;
                 case "check": var radio = Find<RadioButton>(argument); Ui.Run(() => radio.IsChecked = true); break;

@@ -186,14 +186,15 @@ namespace Xamarin.Forms
         public View View { get => view; set { view = value; if (value != null) value.Parent = this; } }
     }
 
-    // Rows are built from ItemTemplate, one cell per item, when they are first looked at.
+    // Rows are built from ItemTemplate, one cell per item, when they are first looked at;
+    // setting ItemsSource to the instance it already holds changes nothing, as a bindable property.
     public class ListView : View
     {
         IEnumerable itemsSource;
         List<Cell> cells;
         object selectedItem;
 
-        public IEnumerable ItemsSource { get => itemsSource; set { itemsSource = value; cells = null; } }
+        public IEnumerable ItemsSource { get => itemsSource; set { if (value == itemsSource) return; itemsSource = value; cells = null; } }
         public DataTemplate ItemTemplate { get; set; }
         public object Header { get; set; }
         public int RowHeight { get; set; } = -1;

@@ -79,6 +79,7 @@ namespace MiroLor
                 MySqlDataReader PCR = PCmd.ExecuteReader();
                 if (PCR.HasRows)
                 {
+                    SearchList.ItemsSource = null;
                     V_SearchList.Clear();
                     while (PCR.Read())
                     {

@@ -80,6 +80,7 @@ namespace MiroLor
 
                 if (MyReader.HasRows)
                 {
+                    SearchList.ItemsSource = null;
                     V_SearchList.Clear();
                     while (MyReader.Read())
                     {
