@@ -93,6 +93,7 @@ namespace MiroLor
                     }
                 }
 
+                LV_Inproduct_Data.IsRefreshing = false;
                 conn.Close();
                 E_InputBarcode.Text = "";
                 User_Constants.GetBarcode = string.Empty;

@@ -80,7 +80,7 @@ namespace MiroLor.Host
             else if (!app.MainPage.SendBackButtonPressed()) notes.Add("(뒤로: 앱이 닫힙니다)");
         }
 
-        // A camera frame from a binary PGM (P5) picture, handed to the scanner that is shown.
+        // A binary PGM (P5) picture held before the camera: two frames of it, handed to the scanner that is shown.
         void Camera(ZXingScannerView scanner, string file)
         {
             var bytes = File.ReadAllBytes(file);
@@ -94,7 +94,8 @@ namespace MiroLor.Host
                 while (header.Count < 4 && char.IsWhiteSpace((char)bytes[at])) at++;
             }
             int width = int.Parse(header[1]), height = int.Parse(header[2]);
-            if (!scanner.SendFrame(bytes.Skip(at + 1).Take(width * height).ToArray(), width, height)) notes.Add("(바코드를 읽지 못했습니다)");
+            var frame = bytes.Skip(at + 1).Take(width * height).ToArray();
+            if (!scanner.SendFrame(frame, width, height) & !scanner.SendFrame(frame, width, height)) notes.Add("(바코드를 읽지 못했습니다)");
         }
 
         static List<VisualElement> Popups => Application.Current.Popups.Where(p => !(p is Pop_ToastString)).ToList();

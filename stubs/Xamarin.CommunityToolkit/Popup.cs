@@ -27,6 +27,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
 
         public void Dismiss(T result)
         {
+            UiThread.Check();
             Result.TrySetResult(result);
             if (!shown) return;
             shown = false;

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials (not served here): Preferences kept in a file (its path the setting
-// MIROLOR_PREFERENCES) so they survive a restart, one phone's fixed display, and Launcher telling the host the address.
+// MIROLOR_PREFERENCES) so they survive a restart, SecureStorage (the phone's keystore is not here: kept in memory
+// only, never in that file), one phone's fixed display, and Launcher telling the host the address.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,17 @@ namespace Xamarin.Essentials
             var all = Read();
             all[key] = value;
             File.WriteAllLines(FilePath, all.Select(p => p.Key + "\t" + p.Value));
+        }
+    }
+
+    public static class SecureStorage
+    {
+        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+        public static Task SetAsync(string key, string value)
+        {
+            lock (values) values[key] = value;
+            return Task.CompletedTask;
         }
     }
 

@@ -175,6 +175,7 @@ namespace Xamarin.Forms
 
         internal static void Shown(Page page)
         {
+            UiThread.Check();
             Device.BeginInvokeOnMainThread(() =>
             {
                 var shown = page is NavigationPage nav ? nav.CurrentPage : page;

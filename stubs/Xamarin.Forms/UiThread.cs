@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms (not served here): the phone's one UI thread. The host pumps it;
-// awaits in the app resume on it; Device.StartTimer posts to it.
+// awaits in the app resume on it; Device.StartTimer posts to it; pages and popups change on it only.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -22,6 +22,12 @@ namespace Xamarin.Forms
         }
 
         public override void Send(SendOrPostCallback d, object state) => d(state);
+
+        // Android refuses a change of the views from another thread.
+        public static void Check()
+        {
+            if (Main != null && Current != Main) throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+        }
         public override void OperationStarted() => Interlocked.Increment(ref operations);
         public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 

@@ -1,5 +1,8 @@
 // Stand-in for ZXing.Net.Mobile.Forms (not served here): there is no camera; the host hands a grayscale frame to
-// the scanner view, ZXing.Net decodes it, and OnScanResult is raised with its Result.
+// the scanner view, ZXing.Net decodes it, and OnScanResult is raised with its Result on the scanner's own thread,
+// not the UI thread, for each frame while IsScanning.
+using System;
+using System.Threading;
 using Xamarin.Forms;
 using ZXing;
 
@@ -24,8 +27,23 @@ namespace ZXing.Net.Mobile.Forms
         {
             var result = new BarcodeReaderGeneric().Decode(new RGBLuminanceSource(luminance, width, height, RGBLuminanceSource.BitmapFormat.Gray8));
             if (!IsScanning || result == null) return false;
-            OnScanResult?.Invoke(result);
+            var scanner = new ScannerThread();
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(scanner);
+                scanner.Post(_ => OnScanResult?.Invoke(result), null);
+            });
+            thread.Start();
+            thread.Join();
+            if (scanner.Error != null) throw scanner.Error;
             return true;
+        }
+
+        // What a handler throws there ends the app; the host is told of it.
+        sealed class ScannerThread : SynchronizationContext
+        {
+            public Exception Error;
+            public override void Post(SendOrPostCallback d, object state) { try { d(state); } catch (Exception e) { Error = e; } }
         }
     }
 

@@ -34,6 +34,10 @@ namespace MiroLor.Tests
             Assert.Contains("#0 8801111000011 | 새우깡 | 2 | 1 | 12", Do("click B_Defect_2"));
             Assert.StartsWith("== View_Pallet", Do("back"));
             Assert.StartsWith("== View_Defect", Do("select LV_Inpallet_Data 2"));
+            Execute("DELETE FROM o_defectlist");
+            screen = Do("refresh LV_Indefect_Data");
+            Assert.Contains("L_Count: 0", screen);
+            Assert.DoesNotContain("#0", screen);
         }
 
         [Fact] // J15, J16: with no defects the button opens the add popup; search, kind, quantity

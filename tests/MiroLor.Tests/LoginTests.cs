@@ -1,10 +1,14 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace MiroLor.Tests
 {
     public class LoginTests : AppTest
     {
-        [Fact] // J3, J20
+        static string Preferences => File.ReadAllText(Environment.GetEnvironmentVariable("MIROLOR_PREFERENCES"));
+
+        [Fact] // J3, J20: the password is kept out of the preferences
         public void LogsInToTheOrderListAndWritesTheLog()
         {
             var screen = LogIn();
@@ -12,6 +16,7 @@ namespace MiroLor.Tests
             Assert.Contains("I_UserImg: (그림 http://userimages.example/UserImage/홍길동.JPG)", screen);
             Assert.Contains("#0 2026-12-09 | PO-2026-0001 | 35 | 미완(0%)", screen);
             Assert.Equal("로그인 성공", Query("SELECT detail_action FROM c_damsouser_log WHERE user = '홍길동' AND department = '물류팀' AND program = 'MiroLor'"));
+            Assert.DoesNotContain("LoginPW", Preferences);
         }
 
         [Fact] // J3: the ID is remembered after a restart
@@ -49,6 +54,7 @@ namespace MiroLor.Tests
             Assert.StartsWith("== MainPage", screen);
             Assert.Equal("1234/FALSE", Query("SELECT CONCAT(pw, '/', check_pw) FROM c_damsouser WHERE user = '김철수'"));
             Assert.Equal("로그인 성공 - 초기 비밀번호 변경", Query("SELECT detail_action FROM c_damsouser_log WHERE user = '김철수'"));
+            Assert.DoesNotContain("LoginPW", Preferences);
         }
 
         [Theory] // J4: the password checks

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Http;
 using Xunit;
 
 namespace MiroLor.Tests
@@ -65,10 +67,11 @@ namespace MiroLor.Tests
         [InlineData("E_Checkq", "", "수량을 입력하세요.")]
         [InlineData("E_Checkq", "1.5", ".을 입력할 수 없습니다.")]
         [InlineData("E_Checkq", "-", "수량을 입력하세요.")]
+        [InlineData("E_Checkq", "5-", "수량을 입력하세요.")]
         [InlineData("E_BoxNum", "", "계산 - 박스수를 입력하세요.")]
         [InlineData("E_BoxNum", "2.", ".을 입력할 수 없습니다.")]
         [InlineData("E_PcsNum", "", "계산 - 박스수를 입력해주세요.")]
-        [InlineData("E_PlusNum", "-", "수량을 입력하세요.")]
+        [InlineData("E_PlusNum", "5-", "수량을 입력하세요.")]
         [InlineData("E_PlusNum", "", "계산 - 단품수를 입력해 주세요.")]
         public void RefusesBadQuantities(string entry, string text, string message)
         {
@@ -97,7 +100,7 @@ namespace MiroLor.Tests
             Assert.Equal("10", Query("SELECT quantity FROM o_inchecklist WHERE idx = 2"));
         }
 
-        [Fact] // J21: the picture popup, with the "no image" picture when the product has none
+        [Fact] // J21: the picture popup, with the "no image" picture when the product has none or the image server is out of reach
         public void ShowsThePicturePopup()
         {
             OpenPallet();
@@ -107,6 +110,14 @@ namespace MiroLor.Tests
             Assert.Contains("I_image: (그림 http://images.example/ShapeImage/noimage.jpg)", screen);
             screen = Do("tap I_image");
             Assert.Contains("-- 팝업 Pop_Image\n  I_image: (그림 http://images.example/ShapeImage/noimage.jpg)", screen);
+            var proxy = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
+            try
+            {
+                Assert.Contains("I_image: (그림 http://images.example/ShapeImage/noimage.jpg)", Do("back", "click B_XBtn", "select LV_Inproduct_Data 0"));
+                Assert.Contains("-- 팝업 Pop_Image\n  I_image: (그림 http://images.example/ShapeImage/noimage.jpg)", Do("tap I_image"));
+            }
+            finally { HttpClient.DefaultProxy = proxy; }
         }
 
         [Fact] // J10, J12: an unknown barcode opens the add popup; the product goes into o_inaddlist

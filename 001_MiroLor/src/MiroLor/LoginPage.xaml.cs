@@ -153,11 +153,11 @@ namespace MiroLor
                     else
                     {
                         Preferences.Set("LoginID", User_Constants.Uid);
-                        Preferences.Set("LoginPW", User_Constants.Upw);                        
+                        await SecureStorage.SetAsync("LoginPW", User_Constants.Upw);                        
                         string p_url = ""; p_url = ("http://userimages.example/UserImage/" + User_Constants.Uid + ".JPG"); 
                         using (HttpClient client = new HttpClient())
                         {
-                            if ((await client.GetAsync(p_url)).ReasonPhrase.Equals("Not Found"))
+                            if (!(await client.GetAsync(p_url)).IsSuccessStatusCode)
                             { User_BindingData.uUserImgURL = "userinterface.png"; }
                             else { User_BindingData.uUserImgURL = p_url; }
                           }
@@ -174,7 +174,7 @@ namespace MiroLor
             {
                 bool sta = false;
                 sta = Common_Datas.Network_Check();
-                await Navigation.PushAsync(new ErrorPage(sta, MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'", " "), uid, null));
+                await Navigation.PushAsync(new ErrorPage(sta, typeof(LoginPage).FullName + "." + nameof(Get_Login), ex.ToString().Replace("'", " "), uid, null));
             }
             conn.Close();
         }

@@ -38,13 +38,18 @@ namespace MiroLor
             
            
         }
-        public async void ZXingScannerView_OnScanResult(Result result)
+        public void ZXingScannerView_OnScanResult(Result result)
         {
             
            
            User_Constants.GetBarcode = result.Text;
            
-            await this.Navigation.PopModalAsync();
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                if (!Z_Scanner.IsScanning) return;
+                Z_Scanner.IsScanning = false;
+                await this.Navigation.PopModalAsync();
+            });
             
         }
 

@@ -257,7 +257,7 @@ namespace MiroLor.CustomCS
             set => SetValue(InPalletNoProperty, value);
         }
 
-        public static readonly BindableProperty InPalletQProperty = BindableProperty.Create("InPalletNo", typeof(string),
+        public static readonly BindableProperty InPalletQProperty = BindableProperty.Create("InPalletQ", typeof(string),
             typeof(Custom_InList), "");
 
         public string InPalletQ
@@ -373,7 +373,7 @@ namespace MiroLor.CustomCS
                 rateL.Text = InRate;
 
                 if(!string.IsNullOrEmpty(InCheckQ) && !InCheckQ.Equals("0") &&
-                    !InPalletQ.Equals(InCheckQ))
+                    !InCheckQ.Equals(InPalletQ))
                 {
                     palletL.TextColor = Color.Red;
                     palletqL.TextColor = Color.Red;

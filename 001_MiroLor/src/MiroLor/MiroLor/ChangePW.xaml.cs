@@ -49,7 +49,7 @@ namespace MiroLor
                     MySqlDataReader rd = comm.ExecuteReader();
 
                     Preferences.Set("LoginID", User_Constants.Uid);
-                    Preferences.Set("LoginPW", E_Upw.Text);
+                    SecureStorage.SetAsync("LoginPW", E_Upw.Text);
 
                     conn.Close();
                     LogActivity.Insert_Log(MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, "로그인 성공 - 초기 비밀번호 변경", User_Constants.Uid, User_Constants.Udept);

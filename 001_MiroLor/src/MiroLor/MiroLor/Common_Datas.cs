@@ -79,7 +79,7 @@ namespace MiroLor
         {
             bool isNetworkCon = NetworkInterface.GetIsNetworkAvailable();
             bool isInterCon = false;
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
 
             try
             {

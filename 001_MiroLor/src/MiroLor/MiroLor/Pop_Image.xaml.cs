@@ -19,14 +19,21 @@ namespace MiroLor
         {
             using (HttpClient client = new HttpClient())
             {
-                var getUri = await client.GetAsync(source);
-                if (getUri.ReasonPhrase.Equals("Not Found"))
+                try
+                {
+                    var getUri = await client.GetAsync(source);
+                    if (!getUri.IsSuccessStatusCode)
+                    {
+                        I_image.Source = "http://images.example/ShapeImage/noimage.jpg";
+                    }
+                    else
+                    {
+                        I_image.Source = source;
+                    }
+                }
+                catch (Exception)
                 {
                     I_image.Source = "http://images.example/ShapeImage/noimage.jpg";
-                }
-                else
-                {
-                    I_image.Source = source;
                 }
             }
         }

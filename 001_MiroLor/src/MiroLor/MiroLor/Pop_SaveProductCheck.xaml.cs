@@ -55,8 +55,15 @@ namespace MiroLor
         {
             using (var client = new HttpClient())
             {
-                var data = await client.GetAsync(Image);
-                if (data.ReasonPhrase.Equals("Not Found"))
+                try
+                {
+                    var data = await client.GetAsync(Image);
+                    if (!data.IsSuccessStatusCode)
+                    {
+                        Image = "http://images.example/ShapeImage/noimage.jpg";
+                    }
+                }
+                catch (Exception)
                 {
                     Image = "http://images.example/ShapeImage/noimage.jpg";
                 }
@@ -93,7 +100,15 @@ namespace MiroLor
                 return;
             }
 
-            int q = int.Parse(L_Checkq.Text, System.Globalization.NumberStyles.AllowThousands) + int.Parse(E_Checkq.Text);
+            int addq = 0;
+
+            if (!int.TryParse(E_Checkq.Text, out addq))
+            {
+                DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
+                E_Checkq.Focus();
+                return;
+            }
+            int q = int.Parse(L_Checkq.Text, System.Globalization.NumberStyles.AllowThousands) + addq;
 
             try
             {
@@ -148,7 +163,7 @@ namespace MiroLor
                     E_BoxNum.Focus();
                     return;
                 }
-                if (E_BoxNum.Text.Equals("-"))
+                if (!int.TryParse(E_BoxNum.Text, out _))
                 {
                     DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
                     E_BoxNum.Focus();
@@ -163,7 +178,7 @@ namespace MiroLor
         {
             int temp = 0;
 
-            if (String.IsNullOrEmpty(E_BoxNum.Text))
+            if (!int.TryParse(E_BoxNum.Text, out _))
             {
                 DependencyService.Get<IMessage>().ShortAlert("계산 - 박스수를 입력해주세요.");
                 E_BoxNum.Focus();
@@ -181,7 +196,7 @@ namespace MiroLor
                     E_PcsNum.Focus();
                     return;
                 }
-                if (E_PcsNum.Text.Equals("-"))
+                if (!int.TryParse(E_PcsNum.Text, out _))
                 {
                     DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
                     E_PcsNum.Focus();
@@ -190,7 +205,7 @@ namespace MiroLor
 
                 if (!String.IsNullOrEmpty(E_Checkq.Text))
                 {
-                    temp = int.Parse(E_Checkq.Text);
+                    int.TryParse(E_Checkq.Text, out temp);
                 }
                 E_Checkq.Text = (temp + (int.Parse(E_BoxNum.Text) * int.Parse(E_PcsNum.Text))).ToString();
                 E_Checkq.Focus();
@@ -215,7 +230,7 @@ namespace MiroLor
                     E_PlusNum.Focus();
                     return;
                 }
-                if (E_PlusNum.Text.Equals("-"))
+                if (!int.TryParse(E_PlusNum.Text, out _))
                 {
                     DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
                     E_PlusNum.Focus();
@@ -224,7 +239,7 @@ namespace MiroLor
 
                 if (!String.IsNullOrEmpty(E_Checkq.Text))
                 {
-                    temp = int.Parse(E_Checkq.Text);
+                    int.TryParse(E_Checkq.Text, out temp);
                 }
                 E_Checkq.Text = (temp + int.Parse(E_PlusNum.Text)).ToString();
                 E_Checkq.Focus();

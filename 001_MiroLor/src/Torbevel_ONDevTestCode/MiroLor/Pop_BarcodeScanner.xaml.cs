@@ -1,5 +1,6 @@
 using System;
 using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing.Mobile;
 
@@ -19,7 +20,12 @@ namespace MiroLor
         private void ZXingScannerView_OnScanResult(ZXing.Result result)
         {
             User_Constants.GetBarcode = result.Text;
-            Dismiss("");
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                if (!Z_Scanner.IsScanning) return;
+                Z_Scanner.IsScanning = false;
+                Dismiss("");
+            });
         }
 
         private void B_XBtn_Clicked(object sender, EventArgs e)

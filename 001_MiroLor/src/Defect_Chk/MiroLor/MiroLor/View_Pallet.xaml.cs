@@ -188,7 +188,7 @@ namespace MiroLor
         [Obsolete]
         protected override bool OnBackButtonPressed()
         {
-            Navigation.PushAsync(new MainPage());
+            Application.Current.MainPage = new NavigationPage(new MainPage());
             return true;
         }
         private async void B_DefectList_Clicked(object sender, EventArgs e)

@@ -89,9 +89,9 @@ namespace MiroLor
                 cmd.Parameters.AddWithValue("@orderno", OrderNo);
                 rdr = cmd.ExecuteReader();
 
+                V_InDefectList.Clear();
                 if (rdr.HasRows)
                 {
-                    V_InDefectList.Clear();
                     while (rdr.Read())
                     {
                         inBarcode = rdr["barcode"].ToString();
@@ -107,12 +107,12 @@ namespace MiroLor
                         inD1 += int.Parse(inDefect_1, System.Globalization.NumberStyles.AllowThousands);
                         inD2 += int.Parse(inDefect_2, System.Globalization.NumberStyles.AllowThousands);
                     }
-                    L_Count.Text = inListCount.ToString();
-                    L_Defect.Text = inDeSum.ToString();
-                    L_Defect_0.Text = inD0.ToString();
-                    L_Defect_1.Text = inD1.ToString();
-                    L_Defect_2.Text = inD2.ToString();
                 }
+                L_Count.Text = inListCount.ToString();
+                L_Defect.Text = inDeSum.ToString();
+                L_Defect_0.Text = inD0.ToString();
+                L_Defect_1.Text = inD1.ToString();
+                L_Defect_2.Text = inD2.ToString();
 
                 LV_Indefect_Data.ItemsSource = V_InDefectList;
 
@@ -364,17 +364,20 @@ namespace MiroLor
                 bool network2 = Common_Datas.Network_Check();
                 Navigation.PushAsync(new ErrorPage(network2, MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, e.ToString().Replace("'", " ")));
             }
+            conn.Close();
             return network;
         }
 
         [Obsolete]
         private async void LV_Indefect_Data_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null) return;
             string barcode = ((View_InDefectList)e.SelectedItem).InBarcode.ToString();
             string prodname = ((View_InDefectList)e.SelectedItem).InProdname.ToString();
 
             LV_Indefect_Data.IsRefreshing = true;
 
+            Select_Defect(barcode);
             bool network = (bool)await Navigation.ShowPopupAsync<Object>(new Pop_SaveDefect(OrderNo, barcode, prodname, Shape));
 
             if (network)
@@ -397,6 +400,7 @@ namespace MiroLor
         {
             User_Constants.GetBarcode = E_InputBarcode.Text;
             B_Check_Clicked(sender, e);
+            User_Constants.GetBarcode = string.Empty;
         }
 
         //포커스 들어올때마다 검사

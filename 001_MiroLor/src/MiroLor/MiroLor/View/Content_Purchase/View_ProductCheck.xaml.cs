@@ -77,9 +77,9 @@ namespace MiroLor
                 cmd.Parameters.AddWithValue("@orderno", OrderNo);
                 cmd.Parameters.AddWithValue("@palletno", PalletNo);
                 MySqlConnector.MySqlDataReader rdr = cmd.ExecuteReader();
+                V_InProductList.Clear();
                 if (rdr.HasRows)
                 {
-                    V_InProductList.Clear();
                     while (rdr.Read())
                     {
                         shape = rdr["shape"].ToString();
@@ -101,10 +101,10 @@ namespace MiroLor
 
                         q++;
                     }
-                    L_Count.Text = q.ToString();
-                    L_In_Q.Text = User_BindingData.uSTR2INTSTR(in_q_sum.ToString());
-                    L_Check_Q.Text = User_BindingData.uSTR2INTSTR(check_q_sum.ToString());
                 }
+                L_Count.Text = q.ToString();
+                L_In_Q.Text = User_BindingData.uSTR2INTSTR(in_q_sum.ToString());
+                L_Check_Q.Text = User_BindingData.uSTR2INTSTR(check_q_sum.ToString());
                 LV_Inproduct_Data.ItemsSource = V_InProductList;
                 conn.Close();
             }
@@ -113,6 +113,7 @@ namespace MiroLor
                 bool network = Common_Datas.Network_Check();
                 await Navigation.PushAsync(new ErrorPage(network, MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, Ex.ToString().Replace("'", " ")));
             }
+            conn.Close();
         }
 
         async void B_Check_Add_Clicked(object sender, EventArgs e)
@@ -309,6 +310,7 @@ namespace MiroLor
         [Obsolete]
         async void LV_Inproduct_Data_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null) return;
             string pimage = ((View_InProductList)e.SelectedItem).PImage.ToString();
             string pbarcode = ((View_InProductList)e.SelectedItem).PBarcode.ToString();
             string pprodname = ((View_InProductList)e.SelectedItem).PProductName.ToString();

@@ -79,7 +79,7 @@ namespace MiroLor
                 {
                     HttpResponseMessage response = await httpClient.GetAsync(image_p);
                     string responseReasonPhrase = response.ReasonPhrase;
-                    if (responseReasonPhrase.Equals("Not Found"))
+                    if (!response.IsSuccessStatusCode)
                     {
                         image_p = "http://images.example/ShapeImage/noimage.jpg";
                     }
