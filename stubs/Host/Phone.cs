@@ -95,7 +95,9 @@ namespace MiroLor.Host
             }
             int width = int.Parse(header[1]), height = int.Parse(header[2]);
             var frame = bytes.Skip(at + 1).Take(width * height).ToArray();
-            if (!scanner.SendFrame(frame, width, height) & !scanner.SendFrame(frame, width, height)) notes.Add("(바코드를 읽지 못했습니다)");
+            var read = scanner.SendFrame(frame, width, height);
+            read |= scanner.SendFrame(frame, width, height);
+            if (!read) notes.Add("(바코드를 읽지 못했습니다)");
         }
 
         static List<VisualElement> Popups => Application.Current.Popups.Where(p => !(p is Pop_ToastString)).ToList();

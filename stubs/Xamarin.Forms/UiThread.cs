@@ -22,14 +22,14 @@ namespace Xamarin.Forms
         }
 
         public override void Send(SendOrPostCallback d, object state) => d(state);
+        public override void OperationStarted() => Interlocked.Increment(ref operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 
         // Android refuses a change of the views from another thread.
         public static void Check()
         {
             if (Main != null && Current != Main) throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
         }
-        public override void OperationStarted() => Interlocked.Increment(ref operations);
-        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 
         // A task that only the person at the phone ends (an alert, a popup awaited by the app).
         public static void WaitingForUser(Task task)

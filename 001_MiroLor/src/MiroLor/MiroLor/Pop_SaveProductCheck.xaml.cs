@@ -93,21 +93,13 @@ namespace MiroLor
                 E_Checkq.Focus();
                 return;
             }
-            if (E_Checkq.Text.Equals("-"))
+            if (!int.TryParse(E_Checkq.Text, out int addq))
             {
                 DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
                 E_Checkq.Focus();
                 return;
             }
 
-            int addq = 0;
-
-            if (!int.TryParse(E_Checkq.Text, out addq))
-            {
-                DependencyService.Get<IMessage>().ShortAlert("수량을 입력하세요.");
-                E_Checkq.Focus();
-                return;
-            }
             int q = int.Parse(L_Checkq.Text, System.Globalization.NumberStyles.AllowThousands) + addq;
 
             try

@@ -78,7 +78,6 @@ namespace MiroLor
                 using (HttpClient httpClient = new HttpClient())
                 {
                     HttpResponseMessage response = await httpClient.GetAsync(image_p);
-                    string responseReasonPhrase = response.ReasonPhrase;
                     if (!response.IsSuccessStatusCode)
                     {
                         image_p = "http://images.example/ShapeImage/noimage.jpg";
