@@ -13,7 +13,7 @@ namespace MiroLor
             Resources.Add("RowHeight", 70d);
             Resources.Add("PNoteButSize", 60d);
             Resources.Add("PImageSize", 150d);
-            Resources.Add("RowSamallHeight", 40);
+            Resources.Add("RowSmallHeight", 40);
 
             MainPage = new NavigationPage(new LoginPage());
         }

@@ -26,13 +26,13 @@ namespace MiroLor
             Depart = p_depart;
             if (String.IsNullOrEmpty(Depart)) { Depart = User_Constants.Udept; }
 
-            if (p_internetcheck) Network_True(); else Newwork_False();
+            if (p_internetcheck) Network_True(); else Network_False();
         }
         public void Network_True()
         {
             L_ErrMsg.Text = Page + "\n  " + ErrMsg;
         }
-        public void Newwork_False()
+        public void Network_False()
         {
             L_ErrT.Text = "인터넷 연결을 찾을 수 없습니다.";
             L_ErrMsg.Text = "네트워크 케이블, 모뎀, 라우터 또는 Wi-Fi를 확인하여 인터넷을 연결 하고 다시 시도해주세요.";
@@ -47,7 +47,7 @@ namespace MiroLor
             }
             else
             {
-                Newwork_False();
+                Network_False();
             }
         }
 

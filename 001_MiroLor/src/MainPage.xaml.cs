@@ -114,91 +114,91 @@ namespace MiroLor
         private void ListView_Sorting_Clicked(object sender, EventArgs e)
         {
             // sender를 버튼으로 만들어준다.
-            Button ERPB_AStd = (Button)sender;
+            Button sortButton = (Button)sender;
             // 버튼내부의 글자를 본다
-            string Input_ERPB_AStd = ERPB_AStd.Text;
+            string sortstring = sortButton.Text;
 
             Text_Replace();
 
-            if (Input_ERPB_AStd.Contains("날짜"))
+            if (sortstring.Contains("날짜"))
             {
-                if (Input_ERPB_AStd.Contains("▲"))
+                if (sortstring.Contains("▲"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▲", "▼");
+                    sortstring = sortstring.Replace("▲", "▼");
                     In_ListView.ItemsSource = V_InList.OrderByDescending(x => x.InDate).ToList();
                 }
-                else if (Input_ERPB_AStd.Contains("▼"))
+                else if (sortstring.Contains("▼"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▼", "▲");
+                    sortstring = sortstring.Replace("▼", "▲");
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InDate).ToList();
                 }
                 else
                 {
-                    Input_ERPB_AStd += " ▲";
+                    sortstring += " ▲";
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InDate).ToList();
                 }
 
-                B_Date.Text = Input_ERPB_AStd;
+                B_Date.Text = sortstring;
             }
-            else if (Input_ERPB_AStd.Contains("발주서번호"))
+            else if (sortstring.Contains("발주서번호"))
             {
-                if (Input_ERPB_AStd.Contains("▲"))
+                if (sortstring.Contains("▲"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▲", "▼");
+                    sortstring = sortstring.Replace("▲", "▼");
                     In_ListView.ItemsSource = V_InList.OrderByDescending(x => x.InOrderNo).ToList();
                 }
-                else if (Input_ERPB_AStd.Contains("▼"))
+                else if (sortstring.Contains("▼"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▼", "▲");
+                    sortstring = sortstring.Replace("▼", "▲");
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InOrderNo).ToList();
                 }
                 else
                 {
-                    Input_ERPB_AStd += " ▲";
+                    sortstring += " ▲";
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InOrderNo).ToList();
                 }
 
-                B_OrderNo.Text = Input_ERPB_AStd;
+                B_OrderNo.Text = sortstring;
             }
-            else if (Input_ERPB_AStd.Contains("총수량"))
+            else if (sortstring.Contains("총수량"))
             {
-                if (Input_ERPB_AStd.Contains("▲"))
+                if (sortstring.Contains("▲"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▲", "▼");
+                    sortstring = sortstring.Replace("▲", "▼");
                     In_ListView.ItemsSource = V_InList.OrderByDescending(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
-                else if (Input_ERPB_AStd.Contains("▼"))
+                else if (sortstring.Contains("▼"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▼", "▲");
+                    sortstring = sortstring.Replace("▼", "▲");
                     In_ListView.ItemsSource = V_InList.OrderBy(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
                 else
                 {
-                    Input_ERPB_AStd += " ▲";
+                    sortstring += " ▲";
                     In_ListView.ItemsSource = V_InList.OrderBy(x => int.Parse(x.InAllQ, System.Globalization.NumberStyles.AllowThousands)).ToList();
                 }
 
-                B_AllQ.Text = Input_ERPB_AStd;
+                B_AllQ.Text = sortstring;
             }
-            else if (Input_ERPB_AStd.Contains("상태"))
+            else if (sortstring.Contains("상태"))
             {
-                if (Input_ERPB_AStd.Contains("▲"))
+                if (sortstring.Contains("▲"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▲", "▼");
+                    sortstring = sortstring.Replace("▲", "▼");
                     In_ListView.ItemsSource = V_InList.OrderByDescending(x => x.InState).ToList();
                 }
-                else if (Input_ERPB_AStd.Contains("▼"))
+                else if (sortstring.Contains("▼"))
                 {
-                    Input_ERPB_AStd = Input_ERPB_AStd.Replace("▼", "▲");
+                    sortstring = sortstring.Replace("▼", "▲");
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InState).ToList();
                 }
                 else
                 {
-                    Input_ERPB_AStd += " ▲";
+                    sortstring += " ▲";
                     In_ListView.ItemsSource = V_InList.OrderBy(x => x.InState).ToList();
                 }
 
-                B_State.Text = Input_ERPB_AStd;
+                B_State.Text = sortstring;
             }
         }
 

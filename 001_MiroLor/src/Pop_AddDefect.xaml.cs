@@ -32,7 +32,7 @@ namespace MiroLor
             {
                 DependencyService.Get<IMessage>().ShortAlert("검색어를 확인하고 검색하세요.");
                 E_SearchStr.Text = barcode_p;
-                B_but1.Focus();
+                B_Search.Focus();
             }
             // 그냥 버튼
             else

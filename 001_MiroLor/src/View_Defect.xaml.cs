@@ -329,7 +329,7 @@ namespace MiroLor
         {
             //변수
             string sql = string.Empty;
-            bool network = false;
+            bool found = false;
 
             MySqlConnection conn = new MySqlConnection(Common_Datas.connStr);
             try
@@ -354,18 +354,18 @@ namespace MiroLor
                         ProdName = rdr["prodname"].ToString();
                         Shape = rdr["shape"].ToString();
                     }
-                    network = true;
+                    found = true;
                 }
 
                 conn.Close();
             }
             catch (Exception e)
             {
-                bool network2 = Common_Datas.Network_Check();
-                Navigation.PushAsync(new ErrorPage(network2, MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, e.ToString().Replace("'", " ")));
+                bool network = Common_Datas.Network_Check();
+                Navigation.PushAsync(new ErrorPage(network, MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + MethodBase.GetCurrentMethod().Name, e.ToString().Replace("'", " ")));
             }
             conn.Close();
-            return network;
+            return found;
         }
 
         [Obsolete]

@@ -47,7 +47,7 @@ namespace MiroLor.Tests
             var screen = Do("select In_ListView 0", "click B_DefectList");
             Assert.StartsWith("== View_Pallet", screen);
             Assert.Contains("-- 팝업 Pop_AddDefect", screen);
-            screen = Do("type E_SearchStr 새우", "click B_but1", "type E_SearchStr 양파", "click B_but1", "select SearchList 0", "check 파손", "type E_AddDQ 3", "done E_AddDQ");
+            screen = Do("type E_SearchStr 새우", "click B_Search", "type E_SearchStr 양파", "click B_Search", "select SearchList 0", "check 파손", "type E_AddDQ 3", "done E_AddDQ");
             Assert.Contains("** 알림: 추가 했습니다.", screen);
             Assert.Contains("기타처리 |  | 3 |  | 완료", screen);
             Assert.Equal("1/8801111000028/3/홍길동", Query("SELECT CONCAT(defect_gb, '/', barcode, '/', quantity, '/', user) FROM o_defectlist"));

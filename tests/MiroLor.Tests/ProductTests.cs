@@ -132,7 +132,7 @@ namespace MiroLor.Tests
             Assert.Contains("** 알림: 추가 했습니다.", screen);
             Assert.Contains("#2 8801111000035 | 감자칩 | 0 | 4 | 0 | 0 {Red}", screen);
             Assert.Equal("4/홍길동", Query("SELECT CONCAT(quantity, '/', user) FROM o_inaddlist WHERE barcode = '8801111000035'"));
-            Do("click B_Check_Add", "type E_SearchStr 감자", "click B_but1", "select SearchList 0", "type E_AddQ 2", "done E_AddQ");
+            Do("click B_Check_Add", "type E_SearchStr 감자", "click B_Search", "select SearchList 0", "type E_AddQ 2", "done E_AddQ");
             Assert.Equal("6", Query("SELECT quantity FROM o_inaddlist WHERE barcode = '8801111000035'"));
         }
 
@@ -157,7 +157,7 @@ namespace MiroLor.Tests
         public void RefusesAnIncompleteAddition(bool pick, string quantity, string message)
         {
             OpenPallet();
-            Do("click B_Check_Add", "type E_SearchStr 감자칩", "click B_but1");
+            Do("click B_Check_Add", "type E_SearchStr 감자칩", "click B_Search");
             if (pick) Do("select SearchList 0");
             var screen = Do("type E_AddQ " + quantity, "done E_AddQ");
             Assert.Contains("-- 팝업 Pop_AddProductCheck", screen);

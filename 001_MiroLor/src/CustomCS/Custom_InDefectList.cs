@@ -249,7 +249,7 @@ namespace MiroLor.CustomCS
     public class Custom_InPalletList : ViewCell
     {
         public static readonly BindableProperty InPalletNoProperty = BindableProperty.Create("InPalletNo", typeof(string),
-            typeof(Custom_InList), "");
+            typeof(Custom_InPalletList), "");
 
         public string InPalletNo
         {
@@ -258,7 +258,7 @@ namespace MiroLor.CustomCS
         }
 
         public static readonly BindableProperty InPalletQProperty = BindableProperty.Create("InPalletQ", typeof(string),
-            typeof(Custom_InList), "");
+            typeof(Custom_InPalletList), "");
 
         public string InPalletQ
         {
@@ -267,7 +267,7 @@ namespace MiroLor.CustomCS
         }
 
         public static readonly BindableProperty InCheckQProperty = BindableProperty.Create("InCheckQ", typeof(string),
-            typeof(Custom_InList), "");
+            typeof(Custom_InPalletList), "");
 
         public string InCheckQ
         {
@@ -276,7 +276,7 @@ namespace MiroLor.CustomCS
         }
 
         public static readonly BindableProperty InCartonProperty = BindableProperty.Create("InCarton", typeof(string),
-            typeof(Custom_InList), "");
+            typeof(Custom_InPalletList), "");
 
         public string InCarton
         {
@@ -285,7 +285,7 @@ namespace MiroLor.CustomCS
         }
 
         public static readonly BindableProperty InRateProperty = BindableProperty.Create("InRate", typeof(string),
-            typeof(Custom_InList), "");
+            typeof(Custom_InPalletList), "");
 
         public string InRate
         {
@@ -296,7 +296,7 @@ namespace MiroLor.CustomCS
         private Label palletL;
         private Label palletqL;
         private Label checkqL;
-        private Label carbonL;
+        private Label cartonL;
         private Label rateL;
 
         public Custom_InPalletList()
@@ -320,7 +320,7 @@ namespace MiroLor.CustomCS
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 VerticalTextAlignment = TextAlignment.Center
             };
-            carbonL = new Label()
+            cartonL = new Label()
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -335,7 +335,7 @@ namespace MiroLor.CustomCS
             gridL.Children.Add(palletL);
             gridL.Children.Add(palletqL, 1, 0);
             gridL.Children.Add(checkqL, 2, 0);
-            gridL.Children.Add(carbonL, 3, 0);
+            gridL.Children.Add(cartonL, 3, 0);
             gridL.Children.Add(rateL, 4, 0);
             gridL.ColumnDefinitions.Add(new ColumnDefinition()
             {
@@ -369,7 +369,7 @@ namespace MiroLor.CustomCS
                 palletL.Text = InPalletNo;
                 palletqL.Text = InPalletQ;
                 checkqL.Text = InCheckQ;
-                carbonL.Text = InCarton;
+                cartonL.Text = InCarton;
                 rateL.Text = InRate;
 
                 if(!string.IsNullOrEmpty(InCheckQ) && !InCheckQ.Equals("0") &&
@@ -378,7 +378,7 @@ namespace MiroLor.CustomCS
                     palletL.TextColor = Color.Red;
                     palletqL.TextColor = Color.Red;
                     checkqL.TextColor = Color.Red;
-                    carbonL.TextColor = Color.Red;
+                    cartonL.TextColor = Color.Red;
                     rateL.TextColor = Color.Red;
                 }
                 else
@@ -386,7 +386,7 @@ namespace MiroLor.CustomCS
                     palletL.TextColor = Color.Black;
                     palletqL.TextColor = Color.Black;
                     checkqL.TextColor = Color.Black;
-                    carbonL.TextColor = Color.Black;
+                    cartonL.TextColor = Color.Black;
                     rateL.TextColor = Color.Black;
                 }
             }
