@@ -48,8 +48,8 @@ namespace MiroLor
                 if (!LFileVersion.Text.Contains(Common_Datas.INI_Version.Substring(0,3)))
                 {
                     await DisplayAlert(Common_Datas.GetAppName, "업그레이드를 시작합니다.." + "\r\n" + "설치 버전 : " + LFileVersion.Text + " \r\n" + "최신 버전 : " + Common_Datas.INI_Version,  "OK");
-                    var cbffUpdateView = new AutoUpdateView();
-                    await Application.Current.MainPage.Navigation.PushModalAsync(cbffUpdateView); rtn = 2;
+                    var updateView = new AutoUpdateView();
+                    await Application.Current.MainPage.Navigation.PushModalAsync(updateView); rtn = 2;
                 }
                
             }
@@ -154,7 +154,7 @@ namespace MiroLor
                     {
                         Preferences.Set("LoginID", User_Constants.Uid);
                         await SecureStorage.SetAsync("LoginPW", User_Constants.Upw);                        
-                        string p_url = ""; p_url = ("http://userimages.example/UserImage/" + User_Constants.Uid + ".JPG"); 
+                        string p_url = "http://userimages.example/UserImage/" + User_Constants.Uid + ".JPG";
                         using (HttpClient client = new HttpClient())
                         {
                             if (!(await client.GetAsync(p_url)).IsSuccessStatusCode)

@@ -13,7 +13,7 @@ namespace MiroLor
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Pop_AddProductCheck : Popup
     {
-        public System.Collections.Generic.List<MiroLor.ModelCS.View_SearchList> V_SearchList = new System.Collections.Generic.List<MiroLor.ModelCS.View_SearchList>();
+        public List<View_SearchList> V_SearchList = new List<View_SearchList>();
 
         public string OrderNo = string.Empty;
         public string PalletNo = string.Empty;
@@ -40,7 +40,7 @@ namespace MiroLor
                 {
                     DependencyService.Get<IMessage>().ShortAlert($"검색어를 확인하고 검색하세요.");
                     E_SearchStr.Text = barcode_p;
-                    B_but1.Focus();
+                    B_Search.Focus();
                 }
                 else
                 {
@@ -290,8 +290,10 @@ namespace MiroLor
             Add_Clicked(sender, e);
         }
 
-        private async void B_BarcodeScan_Clicked(object sender, EventArgs e)        {  
-            await Navigation.ShowPopupAsync(new Pop_BarcodeScanner()); Get_ProductData(User_Constants.GetBarcode);
+        private async void B_BarcodeScan_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.ShowPopupAsync(new Pop_BarcodeScanner());
+            Get_ProductData(User_Constants.GetBarcode);
         }
 
         private void LV_Data_ItemSelected(object sender, SelectedItemChangedEventArgs e)

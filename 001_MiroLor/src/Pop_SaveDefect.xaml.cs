@@ -168,7 +168,7 @@ namespace MiroLor
                 sql = "INSERT INTO o_defectlist(" + colum + ") " +
                     "VALUES(" + idxValue + " @orderno, @defect_gb, @barcode, @quantity, @user) " +
                     "ON DUPLICATE KEY UPDATE quantity = @quantity";
-                MySqlCommand cmd = new MySqlCommand(@sql, conn);
+                MySqlCommand cmd = new MySqlCommand(sql, conn);
                 if (!string.IsNullOrEmpty(Idx))
                 {
                     cmd.Parameters.AddWithValue("@idx", Idx);
@@ -216,7 +216,7 @@ namespace MiroLor
                 conn.Open();
 
                 sql = "SELECT wdate, USER, quantity, ACTION FROM oni_loglist WHERE orderno = @orderno AND defect = @defect AND barcode = @barcode Order by wdate DESC ";
-                MySqlCommand cmd = new MySqlCommand(@sql, conn);
+                MySqlCommand cmd = new MySqlCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@orderno", OrderNo);
                 cmd.Parameters.AddWithValue("@defect", Defect_Gb.ToString());
                 cmd.Parameters.AddWithValue("@barcode", Barcode);
@@ -248,7 +248,7 @@ namespace MiroLor
                         G_LogList.Children.Add(L_Quantity_Title);
                         Grid.SetRow(L_Quantity_Title, 0);
                         Grid.SetColumn(L_Quantity_Title, 2);
-                        Grid.SetColumnSpan(L_wDate_Title, 1);
+                        Grid.SetColumnSpan(L_Quantity_Title, 1);
 
                         Label L_Action_Title = new Label { Text = "상태", FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
                         G_LogList.Children.Add(L_Action_Title);
@@ -311,7 +311,7 @@ namespace MiroLor
                     conn.Open();
 
                     sql = "UPDATE o_defectlist SET quantity = 0, user = @user WHERE orderno = @orderno AND barcode = @barcode AND defect_gb = @defect_gb";
-                    MySqlCommand cmd = new MySqlCommand(@sql, conn);
+                    MySqlCommand cmd = new MySqlCommand(sql, conn);
                     cmd.Parameters.AddWithValue("@user", User_Constants.Uid);
                     cmd.Parameters.AddWithValue("@orderno", OrderNo);
                     cmd.Parameters.AddWithValue("@barcode", Barcode);

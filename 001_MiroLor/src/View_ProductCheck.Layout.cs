@@ -14,7 +14,6 @@ namespace MiroLor
         //리스트뷰 행 템플릿 로더
         private sealed class ItemTemplateLoader
         {
-            internal object[] parentValues;
             internal View_ProductCheck root;
 
             internal object LoadDataTemplate()
@@ -207,12 +206,11 @@ namespace MiroLor
             LV_Inproduct_Data = new ListView();
             LV_Inproduct_Data.IsPullToRefreshEnabled = true;
             LV_Inproduct_Data.ItemSelected += LV_Inproduct_Data_ItemSelected;
-            LV_Inproduct_Data.RowHeight = (int)Application.Current.Resources["RowSamallHeight"];
+            LV_Inproduct_Data.RowHeight = (int)Application.Current.Resources["RowSmallHeight"];
             LV_Inproduct_Data.VerticalOptions = LayoutOptions.FillAndExpand;
 
             ItemTemplateLoader Template_Loader = new ItemTemplateLoader();
             DataTemplate T_DataTemplate_In = new DataTemplate(Template_Loader.LoadDataTemplate);
-            Template_Loader.parentValues = new object[] { T_DataTemplate_In, LV_Inproduct_Data, List_Layout, Data_Layout, Root_Layout, this };
             Template_Loader.root = this;
             LV_Inproduct_Data.ItemTemplate = T_DataTemplate_In;
 

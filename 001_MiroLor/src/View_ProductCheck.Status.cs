@@ -11,8 +11,6 @@ namespace MiroLor
         //상태변경
         private async void B_Check_St_Clicked(object sender, System.EventArgs e)
         {
-            var sql_pcode = string.Empty;
-
             using (var conn = new MySqlConnection(Common_Datas.connStr))
             {
                 // Open the connection
@@ -31,9 +29,8 @@ namespace MiroLor
                 }
                 catch (System.Exception ex)
                 {
-                    var ex1 = ex.ToString();
-                    bool Network_py = Common_Datas.Network_Check();
-                    await Navigation.PushAsync(new ErrorPage(Network_py, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex1.Replace("'", " "), null, null));
+                    bool network = Common_Datas.Network_Check();
+                    await Navigation.PushAsync(new ErrorPage(network, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'", " "), null, null));
                 }
                 conn.Close(); //커넥션 종료
             }
@@ -42,8 +39,6 @@ namespace MiroLor
         //완료율표현
         public async void Get_Rate()
         {
-            var sql_pcode = string.Empty;
-
             using (var conn = new MySqlConnection(Common_Datas.connStr))
             {
                 // Open the connection
@@ -92,9 +87,8 @@ namespace MiroLor
                 }
                 catch (System.Exception ex)
                 {
-                    var ex1 = ex.ToString();
-                    bool Network_py = Common_Datas.Network_Check();
-                    await Navigation.PushAsync(new ErrorPage(Network_py, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex1.Replace("'", " "), null, null));
+                    bool network = Common_Datas.Network_Check();
+                    await Navigation.PushAsync(new ErrorPage(network, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'", " "), null, null));
                 }
                 conn.Close(); //커넥션 종료
             }
