@@ -66,25 +66,22 @@ namespace MiroLor
             {
                 try
                 {
-                  
-
-                        conn.Open();
-                        MySqlCommand query = new MySqlCommand("SELECT * FROM 0_app_init WHERE AppName = 'MiroLor' "
-                                                           , conn);
-                        MySqlDataReader table = query.ExecuteReader();
-                        if (table.HasRows)
+                    conn.Open();
+                    MySqlCommand query = new MySqlCommand("SELECT * FROM 0_app_init WHERE AppName = 'MiroLor' "
+                                                       , conn);
+                    MySqlDataReader table = query.ExecuteReader();
+                    if (table.HasRows)
+                    {
+                        while (table.Read())
                         {
-                            while (table.Read())
-                            {
-                                Common_Datas.INI_ServerName = table["ServerName"].ToString();
-                                Common_Datas.INI_Version = table["Version"].ToString();
-                                Common_Datas.INI_OTAURL = table["OTAURL"].ToString();
-                                Common_Datas.INI_ExtStr = table["ExtStr"].ToString();
-                            }
-                            rtn = true;
+                            Common_Datas.INI_ServerName = table["ServerName"].ToString();
+                            Common_Datas.INI_Version = table["Version"].ToString();
+                            Common_Datas.INI_OTAURL = table["OTAURL"].ToString();
+                            Common_Datas.INI_ExtStr = table["ExtStr"].ToString();
                         }
-                        conn.Close();
-                    
+                        rtn = true;
+                    }
+                    conn.Close();
                 }
                 catch (Exception ex) { Console.WriteLine("[[[[Check_app_init]]]] " + ex.ToString()); conn.Close(); }
             }
