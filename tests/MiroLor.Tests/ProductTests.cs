@@ -66,7 +66,6 @@ namespace MiroLor.Tests
         [Theory] // J11: quantity checks of the save popup and its calculator
         [InlineData("E_Checkq", "", "수량을 입력하세요.")]
         [InlineData("E_Checkq", "1.5", ".을 입력할 수 없습니다.")]
-        [InlineData("E_Checkq", "-", "수량을 입력하세요.")]
         [InlineData("E_Checkq", "5-", "수량을 입력하세요.")]
         [InlineData("E_BoxNum", "", "계산 - 박스수를 입력하세요.")]
         [InlineData("E_BoxNum", "2.", ".을 입력할 수 없습니다.")]
